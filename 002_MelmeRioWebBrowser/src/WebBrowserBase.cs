@@ -1127,6 +1127,7 @@ namespace MelmeRio.WebBrowser
 				// A Uri whose text is empty is treated the same as null.
 				if (value != null && value.ToString() == String.Empty)
 					value = null;
+				this.Navigate(value);
 			}
 		}
 

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.Net.Security;
+using RalviRio.Common;
+using RalviRio.Core;
 
 public static class RalviRioCmdEntryPoint
 {
@@ -17,11 +19,11 @@ public static class RalviRioCmdEntryPoint
 			Switches switches = new Switches(args_);
 			string serverName = switches.RequireArgument("h");
 			var userScopeUniqueID = switches["pkv3"];
-			RalviRioClientCertificateSupport.InitializeNonInteractive(RalviRioRegistry.CreateFromRegistry(), userScopeUniqueID);
+			CertificateValidator.InitializeNonInteractive(Policies.CreateFromRegistry(), userScopeUniqueID);
 
 			var logic = new RalviRio.ClientLauncher.ClientLauncherLogic
 			{
-				RemoteCertificateValidationCallback = RalviRioClientCertificateSupport.GetRemoteCertificateValidationCallback(),
+				RemoteCertificateValidationCallback = CertificateValidator.GetRemoteCertificateValidationCallback(),
 				StatusCallback = statusText =>
 				{
 					Console.WriteLine(statusText);
@@ -35,7 +37,7 @@ public static class RalviRioCmdEntryPoint
 			var nestedArguments = "cmd";
 			if (args_.Length != 0)
 			{
-				nestedArguments += " " + StringUtility.EscapeAndQuoteArgumentsIfRequired(args_);
+				nestedArguments += " " + ProcessUtil.EscapeAndQuoteArgumentsIfRequired(args_);
 			}
 			ProcessStartInfo processStart = new ProcessStartInfo(clientPath, nestedArguments);
 			processStart.UseShellExecute = false;

@@ -56,7 +56,7 @@ namespace RalviRio.ClientLauncher
 			}
 			catch
 			{
-				DisposeUtility.DisposeAndNull(ref memoryStream);
+				DisposeHelper.DisposeAndNull(ref memoryStream);
 				throw;
 			}
 		}

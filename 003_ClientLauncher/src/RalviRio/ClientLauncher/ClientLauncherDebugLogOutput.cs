@@ -20,7 +20,7 @@ namespace RalviRio.ClientLauncher
 			{
 				// On failure the file is closed and _writer stays null, so WriteLine silently
 				// drops lines.
-				DisposeUtility.DisposeAndNull(ref stream);
+				DisposeHelper.DisposeAndNull(ref stream);
 			}
 		}
 
@@ -29,7 +29,7 @@ namespace RalviRio.ClientLauncher
 			// Locked so Close cannot dispose the writer while WriteLine is using it.
 			lock (this)
 			{
-				DisposeUtility.DisposeAndNull(ref _writer);
+				DisposeHelper.DisposeAndNull(ref _writer);
 			}
 		}
 

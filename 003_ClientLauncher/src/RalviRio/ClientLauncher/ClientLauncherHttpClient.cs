@@ -96,8 +96,8 @@ namespace RalviRio.ClientLauncher
                     // propagating.
                     ServerCertificateValidation.UnregisterServerCertificateValidationCallback(httpWebRequest);
 
-                    if (CertificateValidationState.LastCaughtCertificateValidationException != null)
-                        throw CertificateValidationState.LastCaughtCertificateValidationException;
+                    if (CertificateValidator.LastCaughtCertificateValidationException != null)
+                        throw CertificateValidator.LastCaughtCertificateValidationException;
                 }
             }
         }

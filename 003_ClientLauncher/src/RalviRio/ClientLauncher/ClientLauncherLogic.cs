@@ -331,6 +331,7 @@ namespace RalviRio.ClientLauncher
                             using (var zipStream = new MemoryStream())
                             {
                                 zip.ExtractFile(item.Path, zipStream);
+                                zipStream.Seek(0, SeekOrigin.Begin);
 
                                 using (var localStream = FileOpener.OpenRead(localFile))
                                 {

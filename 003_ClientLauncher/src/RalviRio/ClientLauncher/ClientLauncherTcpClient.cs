@@ -94,11 +94,11 @@ namespace RalviRio.ClientLauncher
 				DisposeHelper.SafeDisposeAndNull(ref tcpClient);
 
 				// enrich the exception when the server certificate is invalid
-				if (ex is AuthenticationException && CertificateValidationState.LastCaughtCertificateValidationException != null)
+				if (ex is AuthenticationException && CertificateValidator.LastCaughtCertificateValidationException != null)
 				{
 					// The validation exception recorded in CertificateValidationState replaces the
 					// generic handshake failure, so the caller sees the certificate problem.
-					throw CertificateValidationState.LastCaughtCertificateValidationException;
+					throw CertificateValidator.LastCaughtCertificateValidationException;
 				}
 
 				// e.g. if host refuses, timeout, dns resolution fails, etc.

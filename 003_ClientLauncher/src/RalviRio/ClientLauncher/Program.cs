@@ -59,25 +59,25 @@ namespace RalviRio.ClientLauncher
 				// plain error box.
 				Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(Application_ThreadException);
 
-				if (Branding.IsWhitelabel)
+				if (MSEnv.IsWhitelabel)
 				{
 					// White-label builds run as the service provider edition with the default
 					// highlight color.
-					Branding.ProductType = ProductType.ServiceProviderEdition;
+					MSEnv.ProductType = ProductType.ServiceProviderEdition;
 					BrandingSettings branding = new BrandingSettings();
-					branding.HighlightColor = Branding.DefaultHighlightColor;
-					Branding.ClientBranding = branding;
+					branding.HighlightColor = MSEnv.DefaultHighlightColor;
+					MSEnv.ClientBranding = branding;
 				}
 				else
 				{
-					Branding.ProductType = ProductType.Server;
+					MSEnv.ProductType = ProductType.Server;
 				}
 
 				// enable special functionality when starting program with key SHIFT pressed
 				bool shiftDown = Control.ModifierKeys == Keys.Shift;
 
-				CommandLineArgs commandLine = new CommandLineArgs(args_);
-				MSEnv.InitializeWebsiteEnvironment(TextNormalizer.Normalize(commandLine["env"]), MSConstants.EnvVarWebsiteDeploymentClient);
+				Switches commandLine = new Switches(args_);
+				MSEnv.InitializeWebsiteEnvironment(StringUtil.Normalize(commandLine["env"]), MSConstants.EnvVarWebsiteDeploymentClient);
 
 				// Cancellation raised from the dialog ends the program silently. Other exceptions
 				// are logged and shown.

@@ -1,0 +1,9 @@
+namespace RalviRio.Common.Types
+{
+	public enum ProductType
+	{
+		Server,
+		ServiceProviderEdition,
+		ProfessionalEdition
+	}
+}

@@ -1,0 +1,11 @@
+using System.Drawing;
+
+namespace RalviRio.Core
+{
+	public class BrandingSettings
+	{
+		public Color? HighlightColor { get; set; }
+
+		public Image LoginHeaderImage { get; set; }
+	}
+}
