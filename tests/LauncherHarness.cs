@@ -176,7 +176,19 @@ namespace Tests
 			var dialog = Application.OpenForms.OfType<ClientLauncherDialog>().FirstOrDefault();
 			if (dialog != null && dialog.Visible && onTick != null)
 			{
-				onTick(dialog);
+				// Run outside the tick, so that the timer goes on ticking while a click shows a
+				// message box; what a click throws goes where the message loop sends it.
+				dialog.BeginInvoke((Action)(() =>
+				{
+					try
+					{
+						onTick(dialog);
+					}
+					catch (Exception exception)
+					{
+						Application.OnThreadException(exception);
+					}
+				}));
 			}
 		}
 	}

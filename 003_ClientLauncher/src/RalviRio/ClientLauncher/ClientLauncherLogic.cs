@@ -167,71 +167,81 @@ namespace RalviRio.ClientLauncher
                     // Some other launcher instance may do the installation for us already, wait...
                     Log.Info("Waiting for other launcher instances to finish installation...");
                     int index = WaitHandle.WaitAny(new WaitHandle[] { mutex, _cancellationRequested }, 15000);
-                    switch (index)
+                    try
                     {
-                        case 0:
-                            SafeToCancel();
+                        switch (index)
+                        {
+                            case 0:
+                                SafeToCancel();
 
-                            // Removes every client directory under baseDir, including other
-                            // versions. Failures are only logged, so directories still in use
-                            // survive.
-                            foreach (string directory in Directory.GetDirectories(baseDir, "*", SearchOption.TopDirectoryOnly))
-                            {
-                                try
+                                // Removes every client directory under baseDir, including other
+                                // versions. Failures are only logged, so directories still in use
+                                // survive.
+                                foreach (string directory in Directory.GetDirectories(baseDir, "*", SearchOption.TopDirectoryOnly))
                                 {
-                                    InternalDeleteClientDirectory(directory);
+                                    try
+                                    {
+                                        InternalDeleteClientDirectory(directory);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        Log.Exception($"{nameof(ClientLauncherLogic)}.{nameof(ProvideClient)}:{nameof(InternalDeleteClientDirectory)}", ex);
+                                        // ignore exceptions here because DirectoryInfo.Delete may fail because
+                                        // other instances of the client might be running.
+                                    }
                                 }
-                                catch (Exception ex)
-                                {
-                                    Log.Exception($"{nameof(ClientLauncherLogic)}.{nameof(ProvideClient)}:{nameof(InternalDeleteClientDirectory)}", ex);
-                                    // ignore exceptions here because DirectoryInfo.Delete may fail because
-                                    // other instances of the client might be running.
-                                }
-                            }
-                            SafeToCancel();
+                                SafeToCancel();
 
-                            // Unlike the loop above, a failure to clear the target directory
-                            // propagates and stops the installation.
-                            InternalDeleteClientDirectory(targetDirectory);
-
-                            // install into target directory
-                            try
-                            {
-                                Directory.CreateDirectory(targetDirectory);
-
-                                var localFile = Path.Combine(targetDirectory, "RalviRioClientFiles.dat");
-                                result.Seek(0, SeekOrigin.Begin);
-                                // The archive is kept as RalviRioClientFiles.dat so ValidateClient
-                                // can recheck the install on the next launch. CreateNew fails if
-                                // the file already exists.
-                                using (var localStream = new FileStream(localFile, FileMode.CreateNew, FileAccess.Write))
-                                {
-                                    result.CopyTo(localStream);
-                                    localStream.Flush();
-                                }
-
-                                using (var zip = new ZipArchive(localFile))
-                                {
-                                    Log.Info("Extracting files...");
-                                    // ThrowException makes extraction fail on any name collision,
-                                    // e.g. an entry that clashes with RalviRioClientFiles.dat.
-                                    zip.ExtractAll(targetDirectory, TransferMethod.Copy, ActionOnExistingFiles.ThrowException);
-                                }
-                            }
-                            catch
-                            {
-                                // Removes a half-written install before the error propagates.
-                                Log.Info("Rolling back...");
+                                // Unlike the loop above, a failure to clear the target directory
+                                // propagates and stops the installation.
                                 InternalDeleteClientDirectory(targetDirectory);
 
-                                throw;
-                            }
+                                // install into target directory
+                                try
+                                {
+                                    Directory.CreateDirectory(targetDirectory);
 
-                            break;
-                        case 1:
-                            throw new OperationCanceledException();
-                        default:
-                            throw new Exception("Another launcher instance is currently installing the client.");
+                                    var localFile = Path.Combine(targetDirectory, "RalviRioClientFiles.dat");
+                                    result.Seek(0, SeekOrigin.Begin);
+                                    // The archive is kept as RalviRioClientFiles.dat so ValidateClient
+                                    // can recheck the install on the next launch. CreateNew fails if
+                                    // the file already exists.
+                                    using (var localStream = new FileStream(localFile, FileMode.CreateNew, FileAccess.Write))
+                                    {
+                                        result.CopyTo(localStream);
+                                        localStream.Flush();
+                                    }
+
+                                    using (var zip = new ZipArchive(localFile))
+                                    {
+                                        Log.Info("Extracting files...");
+                                        // ThrowException makes extraction fail on any name collision,
+                                        // e.g. an entry that clashes with RalviRioClientFiles.dat.
+                                        zip.ExtractAll(targetDirectory, TransferMethod.Copy, ActionOnExistingFiles.ThrowException);
+                                    }
+                                }
+                                catch
+                                {
+                                    // Removes a half-written install before the error propagates.
+                                    Log.Info("Rolling back...");
+                                    InternalDeleteClientDirectory(targetDirectory);
+
+                                    throw;
+                                }
+
+                                break;
+                            case 1:
+                                throw new OperationCanceledException();
+                            default:
+                                throw new Exception("Another launcher instance is currently installing the client.");
+                        }
+                    }
+                    finally
+                    {
+                        // Released on every path, so that the next install in this or another process does
+                        // not find the mutex abandoned.
+                        if (index == 0)
+                            mutex.ReleaseMutex();
                     }
                 }
                 SafeToCancel();

@@ -33,9 +33,13 @@ namespace RalviRio.Core
 			InitializeInteractive(policies, userScopeUniqueID, null);
 		}
 
+		/// <summary>
+		/// Starts a connection's validation: what an earlier connection caught or accepted is cleared.
+		/// </summary>
 		public static RemoteCertificateValidationCallback GetRemoteCertificateValidationCallback()
 		{
 			LastCaughtCertificateValidationException = null;
+			AcceptedThumbprint = null;
 			return Validate;
 		}
 
