@@ -32,7 +32,7 @@ namespace Tests
 		[Fact]
 		public void RefusesADownloadWhoseHashDoesNotMatchItsID()
 		{
-			using (var server = new DeliveryServer(tamper: true))
+			using (var server = new DeliveryServer("--tamper"))
 			{
 				var error = Assert.Throws<Exception>(() => Provide(server.HttpName));
 				Assert.Equal("The downloaded client is not valid.", error.Message);

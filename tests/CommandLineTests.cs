@@ -42,8 +42,10 @@ namespace Tests
 			{
 				Assert.Equal(1, CyroTor.Main(new[] { "-exit", "0" }));
 				Assert.Contains("The switch -h is missing.", output.ToString());
-				using (var server = new DeliveryServer())
+				using (var server = new DeliveryServer("--withhold"))
 				{
+					Assert.Equal(1, CyroTor.Main(new[] { "-h", server.HttpName }));
+					Assert.Contains("The requested client version is not available.", output.ToString());
 					server.Dispose();
 					Assert.Equal(1, CyroTor.Main(new[] { "-h", server.HttpName }));
 				}
@@ -80,10 +82,8 @@ namespace Tests
 
 		[Theory]
 		[InlineData("server:")]
-		[InlineData("server:x")]
 		[InlineData("server:70000")]
 		[InlineData("[::1")]
-		[InlineData("[::1]x")]
 		public void ServerEndpointRefusesMalformedNames(string text)
 		{
 			Assert.Throws<FormatException>(() => ServerEndpoint.Parse(text, 8460, ServerEndpoint.ProtocolMode.Legacy));

@@ -146,6 +146,7 @@ namespace Tests
 
 			var run = DialogRun.Start(new string[0]);
 			Assert.True(run.Wait());
+			Assert.Empty(run.Messages);
 			Assert.Equal(new[] { "gui", "/s:" + server.HttpName, "/a:1", "/r:0", "/l:de" }, WaitForClientArgs().Take(5));
 
 			var url = DialogRun.Start(new[] { "/url", "ralvirio-client:?s=" + server.HttpName + "&u=anna&p=secret" });

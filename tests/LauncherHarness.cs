@@ -27,12 +27,12 @@ namespace Tests
 
 		private readonly Process process;
 
-		public DeliveryServer(bool tamper = false)
+		public DeliveryServer(string option = null)
 		{
 			int tcpPort = FreePort(), httpPort = FreePort();
 			TcpName = "127.0.0.1:" + tcpPort;
 			HttpName = "http://127.0.0.1:" + httpPort;
-			process = Process.Start(new ProcessStartInfo("dotnet", $"\"{OutDir}/ClientDeliveryServer/ClientDeliveryServer.dll\" --folder \"{OutDir}/RalviRioClient\" --tcp-port {tcpPort} --http-port {httpPort}" + (tamper ? " --tamper" : "")) { UseShellExecute = false, RedirectStandardOutput = true });
+			process = Process.Start(new ProcessStartInfo("dotnet", $"\"{OutDir}/ClientDeliveryServer/ClientDeliveryServer.dll\" --folder \"{OutDir}/RalviRioClient\" --tcp-port {tcpPort} --http-port {httpPort} {option}") { UseShellExecute = false, RedirectStandardOutput = true });
 			for (string line; (line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("TCP port");)
 			{
 				if (line.StartsWith("Certificate thumbprint: "))
@@ -147,11 +147,20 @@ namespace Tests
 		private Thread thread;
 
 		/// <summary>
-		/// Waits for the dialog to end; true when it ended in time.
+		/// Waits for the dialog to end; true when it ended in time. One that did not is closed, so
+		/// that it does not stand in the next test's way.
 		/// </summary>
 		public bool Wait(int seconds = 30)
 		{
-			return thread.Join(seconds * 1000);
+			if (thread.Join(seconds * 1000))
+			{
+				return true;
+			}
+			foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+			{
+				form.BeginInvoke((Action)form.Close);
+			}
+			return false;
 		}
 
 		public static T Find<T>(Form form, string name) where T : Control

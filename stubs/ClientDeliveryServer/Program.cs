@@ -4,7 +4,8 @@
 //
 // Options: --folder <dir> (required), --version <text> (default 1.0.0, no '-'), --host <name>
 // (certificate name, default localhost), --tcp-port <n> (default 8460), --http-port <n>
-// (default 8461), --tamper (serve bytes whose hash does not match the ID).
+// (default 8461), --tamper (serve bytes whose hash does not match the ID), --withhold (answer
+// every download as an unknown ID).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -33,6 +34,7 @@ namespace ClientDeliveryServer
 		static string _clientUniqueID;
 		static byte[] _servedBytes;
 		static X509Certificate2 _certificate;
+		static bool _withhold;
 
 		public static int Main(string[] args)
 		{
@@ -52,6 +54,7 @@ namespace ClientDeliveryServer
 				case "--tcp-port": tcpPort = int.Parse(args[++i]); break;
 				case "--http-port": httpPort = int.Parse(args[++i]); break;
 				case "--tamper": tamper = true; break;
+				case "--withhold": _withhold = true; break;
 				default:
 					Console.Error.WriteLine("Unknown option " + args[i]);
 					return 2;
@@ -59,7 +62,7 @@ namespace ClientDeliveryServer
 			}
 			if (folder == null || !Directory.Exists(folder))
 			{
-				Console.Error.WriteLine("Usage: ClientDeliveryServer --folder <dir> [--version <text>] [--host <name>] [--tcp-port <n>] [--http-port <n>] [--tamper]");
+				Console.Error.WriteLine("Usage: ClientDeliveryServer --folder <dir> [--version <text>] [--host <name>] [--tcp-port <n>] [--http-port <n>] [--tamper] [--withhold]");
 				return 2;
 			}
 			if (version.Contains('-'))
@@ -87,7 +90,7 @@ namespace ClientDeliveryServer
 
 			Console.WriteLine("ID: " + _clientUniqueID);
 			Console.WriteLine("Certificate thumbprint: " + _certificate.Thumbprint);
-			Console.WriteLine($"TCP port: {tcpPort} (TLS 1.2), HTTP port: {httpPort}" + (tamper ? ", tampered download" : ""));
+			Console.WriteLine($"TCP port: {tcpPort} (TLS 1.2), HTTP port: {httpPort}" + (tamper ? ", tampered download" : "") + (_withhold ? ", downloads withheld" : ""));
 
 			var tcpThread = new Thread(() =>
 			{
@@ -185,7 +188,7 @@ namespace ClientDeliveryServer
 						else if (command == CommandDownload)
 						{
 							string clientUniqueID = WireReader.MSReadString(reader);
-							bool known = clientUniqueID == _clientUniqueID;
+							bool known = !_withhold && clientUniqueID == _clientUniqueID;
 							Console.WriteLine($"TCP {peer} download {clientUniqueID}" + (known ? $" -> {_servedBytes.Length} bytes" : " -> unknown"));
 							if (known)
 							{
@@ -233,7 +236,7 @@ namespace ClientDeliveryServer
 					using (var bodyReader = new StreamReader(request.InputStream, Encoding.UTF8))
 						form = bodyReader.ReadToEnd();
 					string clientUniqueID = HttpUtility.ParseQueryString(form)["clientUniqueID"];
-					bool known = clientUniqueID == _clientUniqueID;
+					bool known = !_withhold && clientUniqueID == _clientUniqueID;
 					Console.WriteLine($"HTTP {request.RemoteEndPoint} download {clientUniqueID}" + (known ? $" -> {_servedBytes.Length} bytes" : " -> 404"));
 					if (known)
 					{
