@@ -15,10 +15,6 @@ namespace RalviRio.Common
 			ulong value = 0;
 			for (int shift = 0; ; shift += 7)
 			{
-				if (shift > 63)
-				{
-					throw new InvalidDataException("The variable-length integer is too long.");
-				}
 				byte b = reader.ReadByte();
 				value |= (ulong)(b & 0x7F) << shift;
 				if ((b & 0x80) == 0)
@@ -30,17 +26,7 @@ namespace RalviRio.Common
 
 		public static string MSReadString(BinaryReader reader)
 		{
-			long length = MSReadVInt64(reader);
-			if (length < 0 || length > int.MaxValue)
-			{
-				throw new InvalidDataException("The string length is out of range.");
-			}
-			byte[] bytes = reader.ReadBytes((int)length);
-			if (bytes.Length != length)
-			{
-				throw new EndOfStreamException();
-			}
-			return Encoding.UTF8.GetString(bytes);
+			return Encoding.UTF8.GetString(reader.ReadBytes((int)MSReadVInt64(reader)));
 		}
 	}
 }

@@ -50,46 +50,44 @@ namespace RalviRio.Core
 				ThumbprintImplicitlyAccepted = true;
 				return true;
 			}
-			if (certificate == null)
-			{
-				LastCaughtCertificateValidationException = new ExceptionBase("The server did not present a certificate.");
-				return false;
-			}
 
 			var certificate2 = new X509Certificate2(certificate);
 			string thumbprint = certificate2.Thumbprint;
-			using (var key = Registry.CurrentUser.CreateSubKey(GetAcceptedCertificatesKey()))
+			using (var key = Registry.CurrentUser.OpenSubKey(GetAcceptedCertificatesKey()))
 			{
-				if (key.GetValue(thumbprint) != null)
+				if (key?.GetValue(thumbprint) != null)
 				{
 					ThumbprintImplicitlyAccepted = true;
 					return true;
 				}
-
-				Control owner = ownerProvider?.Invoke();
-				if (owner == null)
-				{
-					LastCaughtCertificateValidationException = new ExceptionBase("The certificate of the server is not trusted (" + sslPolicyErrors + "): " + certificate2.Subject + ", thumbprint " + thumbprint + ".");
-					return false;
-				}
-
-				var answer = DialogResult.No;
-				ReflectionUtil.SynchronizeInvoke(owner, () =>
-				{
-					answer = MessageBox.Show(owner, "The certificate of the server is not trusted.\n\nSubject: " + certificate2.Subject + "\nThumbprint: " + thumbprint + "\n\nDo you trust this certificate and want to connect?", "Security Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2);
-				});
-				if (answer != DialogResult.Yes)
-				{
-					// The user has seen the certificate and refused it: nothing more to show.
-					LastCaughtCertificateValidationException = new ExceptionBase("The certificate of the server was not accepted.") { Handled = true };
-					return false;
-				}
-
-				key.SetValue(thumbprint, certificate2.Subject);
-				AcceptedThumbprint = thumbprint;
-				ThumbprintImplicitlyAccepted = false;
-				return true;
 			}
+
+			Control owner = ownerProvider?.Invoke();
+			if (owner == null)
+			{
+				LastCaughtCertificateValidationException = new ExceptionBase("The certificate of the server is not trusted (" + sslPolicyErrors + "): " + certificate2.Subject + ", thumbprint " + thumbprint + ".");
+				return false;
+			}
+
+			var answer = DialogResult.No;
+			ReflectionUtil.SynchronizeInvoke(owner, () =>
+			{
+				answer = MessageBox.Show(owner, "The certificate of the server is not trusted.\n\nSubject: " + certificate2.Subject + "\nThumbprint: " + thumbprint + "\n\nDo you trust this certificate and want to connect?", "Security Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2);
+			});
+			if (answer != DialogResult.Yes)
+			{
+				// The user has seen the certificate and refused it: nothing more to show.
+				LastCaughtCertificateValidationException = new ExceptionBase("The certificate of the server was not accepted.") { Handled = true };
+				return false;
+			}
+
+			using (var key = Registry.CurrentUser.CreateSubKey(GetAcceptedCertificatesKey()))
+			{
+				key.SetValue(thumbprint, certificate2.Subject);
+			}
+			AcceptedThumbprint = thumbprint;
+			ThumbprintImplicitlyAccepted = false;
+			return true;
 		}
 
 		/// <summary>
