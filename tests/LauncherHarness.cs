@@ -139,6 +139,8 @@ namespace Tests
 				run.Finished = true;
 			});
 			thread.SetApartmentState(ApartmentState.STA);
+			// A dialog that never ends must not keep the test host from ending.
+			thread.IsBackground = true;
 			thread.Start();
 			run.thread = thread;
 			return run;
