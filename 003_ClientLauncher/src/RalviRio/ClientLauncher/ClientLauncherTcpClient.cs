@@ -96,7 +96,7 @@ namespace RalviRio.ClientLauncher
 				// enrich the exception when the server certificate is invalid
 				if (ex is AuthenticationException && CertificateValidator.LastCaughtCertificateValidationException != null)
 				{
-					// The validation exception recorded in CertificateValidationState replaces the
+					// The validation exception recorded by CertificateValidator replaces the
 					// generic handshake failure, so the caller sees the certificate problem.
 					throw CertificateValidator.LastCaughtCertificateValidationException;
 				}
