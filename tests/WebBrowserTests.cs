@@ -71,6 +71,27 @@ namespace Tests
 			}
 		}
 
+		private class PrintRecorder : WebBrowser
+		{
+			public object PrintInput;
+
+			public override void ExecWB(Command command, CommandOptions options, ref object pvaIn, ref object pvaOut)
+			{
+				PrintInput = pvaIn;
+			}
+		}
+
+		[Fact]
+		public void PrintDialogHandsOnHeaderAndFooter()
+		{
+			using (PrintRecorder b = new PrintRecorder())
+			{
+				b.ShowPrintDialog("Head", "Foot");
+
+				Assert.Equal(new object[] { "Head", "Foot" }, b.PrintInput);
+			}
+		}
+
 		[Fact]
 		public void CallsBeforeBrowserExistsThrow()
 		{

@@ -1259,7 +1259,9 @@ namespace MelmeRio.WebBrowser
 		/// <param name="footer">Text to insert in the footer when the document is printed.</param>
 		public virtual void ShowPrintDialog(string header, string footer)
 		{
-			this.ExecWB(Command.Print, CommandOptions.PromptUser);
+			// The print command takes the header and footer as an array, header first.
+			object headerFooter = new object[] { header, footer };
+			this.ExecWB(Command.Print, CommandOptions.PromptUser, ref headerFooter);
 		}
 
 		/// <summary>

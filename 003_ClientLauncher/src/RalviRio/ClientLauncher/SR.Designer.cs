@@ -138,7 +138,7 @@ namespace RalviRio.ClientLauncher {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Downloading {0,N1} MB of {1,N1} MB ....
+        ///   Looks up a localized string similar to Downloading {0:N1} MB of {1:N1} MB ....
         /// </summary>
         public static string LogicDownloadingProgress(float completed, float total) {
             return Keys.GetString("LogicDownloadingProgress", completed, total);
@@ -273,7 +273,7 @@ namespace RalviRio.ClientLauncher {
             public const string LogicDownloading = "LogicDownloading";
             
             /// <summary>
-            ///   Looks up a localized string similar to Downloading {0,N1} MB of {1,N1} MB ....
+            ///   Looks up a localized string similar to Downloading {0:N1} MB of {1:N1} MB ....
             /// </summary>
             public const string LogicDownloadingProgress = "LogicDownloadingProgress";
             
