@@ -30,25 +30,25 @@ namespace RalviRio.ClientLauncher
 			MSMemoryStream memoryStream = new MSMemoryStream();
 			try
 			{
-				byte[] array = new byte[4096];
-				long num = length;
-				while (num > 0)
+				byte[] buffer = new byte[4096];
+				long remaining = length;
+				while (remaining > 0)
 				{
-					int num2 = 4096;
-					if (num2 > num)
+					int chunkSize = buffer.Length;
+					if (chunkSize > remaining)
 					{
-						num2 = (int)num;
+						chunkSize = (int)remaining;
 					}
-					int num3 = fromStream.Read(array, 0, num2);
+					int bytesRead = fromStream.Read(buffer, 0, chunkSize);
 					// A zero-byte read means the source ended early, so a short download fails
 					// instead of returning a truncated client.
-					if (num3 == 0)
+					if (bytesRead == 0)
 					{
 						throw new IOException("Not enough data available.");
 					}
-					memoryStream.Write(array, 0, num3);
-					num -= num3;
-					progressCallback(length - num, length);
+					memoryStream.Write(buffer, 0, bytesRead);
+					remaining -= bytesRead;
+					progressCallback(length - remaining, length);
 				}
 				// Rewound so the caller reads from the start.
 				memoryStream.Seek(0L, SeekOrigin.Begin);
