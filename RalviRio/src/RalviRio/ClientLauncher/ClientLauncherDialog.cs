@@ -279,7 +279,7 @@ namespace RalviRio.ClientLauncher
 			this._thread.Start(newHostname);
 		}
 
-		private void btnOK_Click(object sender, EventArgs e)
+		private void btnConnect_Click(object sender, EventArgs e)
 		{
 			this.DoConnect();
 		}
@@ -645,7 +645,7 @@ namespace RalviRio.ClientLauncher
 			this.btnConnect.TabIndex = 2;
 			this.btnConnect.Text = "[Connect]";
 			this.btnConnect.UseVisualStyleBackColor = true;
-			this.btnConnect.Click += new EventHandler(this.btnOK_Click);
+			this.btnConnect.Click += new EventHandler(this.btnConnect_Click);
 			//
 			// edtServerName
 			//
