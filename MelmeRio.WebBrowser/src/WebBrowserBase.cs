@@ -1096,26 +1096,26 @@ namespace MelmeRio.WebBrowser
 			get
 			{
 				// The result starts as null and becomes non-null only when parsing succeeds.
-				System.Uri u = null;
-				string sTemp;
+				System.Uri uri = null;
+				string location;
 
-				sTemp = this.LocationURL;
+				location = this.LocationURL;
 				// A null or empty location means no page has been loaded yet. The getter returns
 				// null instead of throwing.
-				if (sTemp == null || sTemp.Length == 0)
+				if (location == null || location.Length == 0)
 					return null;
 
 				try
 				{
 					// LocationURL can hold text that System.Uri cannot parse. Such values are
 					// mapped to null, so callers must handle a null Url even after navigation.
-					u = new System.Uri(sTemp);
+					uri = new System.Uri(location);
 				}
 				catch (System.UriFormatException) //sometimes LocationURL doesn't exist yet
 				{
-					u = null;
+					uri = null;
 				}
-				return u;
+				return uri;
 			}
 			set
 			{
